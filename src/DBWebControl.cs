@@ -281,6 +281,12 @@ namespace ZENLEDOR.Web.Help
         #endregion
     }
     /// <summary>
+    /// 定义数据库文本控件的成员
+    /// </summary>
+    public interface IDBTextBoxMember
+    {
+    }
+    /// <summary>
     /// 定义与查询保存数据相关的属性
     /// </summary>
     public interface IDBCheckBoxMember

@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI.WebControls;
-using ZENLEDOR.Web.Help.HtmlParsing;
 /// <summary>
 /// UIQuery 的摘要说明。
 /// 通过解释控件中的属性来实现各种查询条件。
