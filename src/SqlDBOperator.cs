@@ -51,9 +51,7 @@ namespace ZENLEDOR.Web.Help
 
                 strDataTable = de.Value.ToString();
 
-                // The overload takes (sql, table, dataset), but here the table name is passed
-                // first and the SQL second. The order matches the parameter names of neither.
-                AddTableToDataSet(strDataTable, strSql, dsReturn);
+                AddTableToDataSet(strSql, strDataTable, dsReturn);
             }
 
             return dsReturn;
@@ -79,7 +77,7 @@ namespace ZENLEDOR.Web.Help
 
                 strDataTable = de.Value.ToString();
 
-                AddTableToDataSet(strDataTable, strSql, argDataSet);
+                AddTableToDataSet(strSql, strDataTable, argDataSet);
             }
         }
 

@@ -4,6 +4,7 @@
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.Web;
 using System.Web.UI.WebControls;
 
 namespace SkySword.Web.UI
@@ -26,6 +27,9 @@ namespace SkySword.Web.UI
                 new OleDbDataAdapter(QueryCommand, ConnectionString).Fill(ds);
             DataSource = ds;
             base.DataBind();
+            // DataGrid on .NET refuses a page index at or past PageCount; Mono's only past it.
+            if (AllowPaging && PageCount > 0 && CurrentPageIndex >= PageCount)
+                throw new HttpException("Invalid CurrentPageIndex value. It must be >= 0 and < the PageCount.");
         }
     }
 }
