@@ -1,0 +1,17 @@
+create table [kind] ([name] nvarchar(20));
+insert into [kind] values ('小说');
+insert into [kind] values ('历史');
+insert into [kind] values ('科技');
+create table [book] ([id] int primary key, [title] nvarchar(50), [kind] nvarchar(20), [price] float, [instock] bit, [added] nvarchar(10));
+insert into [book] values (1, '三国演义', '小说', 39.5, 1, '2024-01-05');
+insert into [book] values (2, '水浒传', '小说', 42, 1, '2024-01-12');
+insert into [book] values (3, '西游记', '小说', 36.8, 0, '2024-02-03');
+insert into [book] values (4, '红楼梦', '小说', 55, 1, '2024-02-20');
+insert into [book] values (5, '史记', '历史', 88, 1, '2024-03-01');
+insert into [book] values (6, '资治通鉴', '历史', 128, 0, '2024-03-15');
+insert into [book] values (7, '天工开物', '科技', 30, 1, '2024-04-02');
+insert into [book] values (8, '梦溪笔谈', '科技', 26.5, 1, '2024-04-18');
+insert into [book] values (9, '汉书', '历史', 76, 1, '2024-05-06');
+insert into [book] values (10, '九章算术', '科技', 22, 0, '2024-05-21');
+insert into [book] values (11, '儒林外史', '小说', 33, 1, '2024-06-09');
+insert into [book] values (12, '后汉书', '历史', 69, 1, '2024-06-30');
