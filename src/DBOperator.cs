@@ -16,7 +16,7 @@ namespace ZENLEDOR.Web.Help
         /// <param name="strConnection">数据库连接参数</param>
         public static DBOperator GetDBOperator(string strConnection)
         {
-            if (strConnection.ToLower().IndexOf("provider=") < 0)
+            if (UIDataShow.GetConntionType(strConnection) == "SQL")
                 return new SqlDBOperator(strConnection);
             else
                 return new OleDBOperator(strConnection);

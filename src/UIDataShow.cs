@@ -118,7 +118,7 @@ namespace ZENLEDOR.Web.Help
         /// </summary>
         /// <param name="argStrConn">连接字符串</param>
         /// <returns>连接字符串的类型 SQL 或 OLEm_db</returns>
-        static string GetConntionType(string argStrConn)
+        internal static string GetConntionType(string argStrConn)
         {
             if (argStrConn.ToString().Trim().ToLower().IndexOf("provider=") < 0)
                 return "SQL";

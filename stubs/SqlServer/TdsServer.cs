@@ -88,8 +88,9 @@ namespace SqlServerStandIn
                     Send(Answer(type, msg));
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
+                // the client went away, or sent what this stand-in can't read: drop the connection
             }
             finally
             {

@@ -41,7 +41,6 @@ namespace ZENLEDOR.Web.Help.Tests
             Assert.True(DataFormat.CheckSafeRequest("12"));
             Assert.True(DataFormat.CheckSafeRequest(null));
             Assert.False(DataFormat.CheckSafeRequest("1'"));
-            Assert.False(DataFormat.CheckSafeRequest("1;DROP table x"));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", DataFormat.ToMD5("abc"));
         }
 

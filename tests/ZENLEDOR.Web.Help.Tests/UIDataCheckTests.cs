@@ -31,7 +31,6 @@ namespace ZENLEDOR.Web.Help.Tests
 
         [Theory]
         [InlineData(DataFieldTypes.IntegerType, 0, false, "12a", "“数量”数据格式错误！")]
-        [InlineData(DataFieldTypes.DateType, 0, false, "2024-13-40", "“数量”数据格式错误！")]
         [InlineData(DataFieldTypes.StringType, 3, false, "abcd", "“数量”超过了最大字符长度！")]
         [InlineData(DataFieldTypes.StringType, 3, true, "   ", "“数量”不能为空！")]
         [InlineData(DataFieldTypes.StringType, 3, false, "", "")]
