@@ -9,14 +9,15 @@ using Xunit;
 namespace ZENLEDOR.Web.Help.Tests
 {
     /// <summary>The SQL Server stand-in on a free loopback port, with a fresh database holding [log] and [person].</summary>
-    public class StandInDatabase
+    public class StandInDatabase : IDisposable
     {
         public readonly string ConnectionString;
+        readonly string m_File;
 
         public StandInDatabase()
         {
-            string file = Path.Combine(Path.GetTempPath(), "zenledor-" + Guid.NewGuid().ToString("N") + ".db");
-            TdsServer server = new TdsServer(file);
+            m_File = Path.Combine(Path.GetTempPath(), "zenledor-" + Guid.NewGuid().ToString("N") + ".db");
+            TdsServer server = new TdsServer(m_File);
             server.Start(0);
             ConnectionString = "Data Source=127.0.0.1," + server.Port + ";User ID=sa;Password=x;Encrypt=false";
             DBOperator op = DBOperator.GetDBOperator(ConnectionString);
@@ -24,6 +25,11 @@ namespace ZENLEDOR.Web.Help.Tests
             op.ExeSql("create table [person] ([id] int primary key, [name] nvarchar(50), [active] bit, [score] float)");
             for (int i = 1; i <= 7; i++)
                 op.ExeSql("insert into [person] values (" + i + ", 'p" + i + "', " + (i % 2) + ", " + i + ".5)");
+        }
+
+        public void Dispose()
+        {
+            File.Delete(m_File);
         }
     }
 
