@@ -53,7 +53,8 @@ namespace SqlServerStandIn
     {
         const byte SqlBatch = 0x01, Rpc = 0x03, Attention = 0x06, TransactionManager = 0x0E, Login7 = 0x10, PreLogin = 0x12;
         const byte Done = 0xFD, DoneProc = 0xFE, DoneInProc = 0xFF;
-        const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
+        const ushort DoneMore = 0x01, DoneCount = 0x10, DoneAttention = 0x20;
+        internal const ushort DoneError = 0x02;
         const int MaxPacket = 4096;
         internal static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         const string Option = @"\s*SET\s+(FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)\s*;?";
@@ -153,9 +154,7 @@ namespace SqlServerStandIn
                     t.Done(Done, DoneAttention, 0);
                     return t;
                 default:
-                    t.Error("packet type 0x" + argType.ToString("X2") + " is not supported");
-                    t.Done(Done, DoneError, 0);
-                    return t;
+                    return Tokens.Failure(Done, "packet type 0x" + argType.ToString("X2") + " is not supported");
             }
         }
 
@@ -192,8 +191,7 @@ namespace SqlServerStandIn
             }
             catch (Exception ex)
             {
-                t.Error(ex.Message);
-                t.Done(Done, DoneError, 0);
+                t = Tokens.Failure(Done, ex.Message);
             }
             return t;
         }
@@ -223,10 +221,7 @@ namespace SqlServerStandIn
             }
             catch (Exception ex)
             {
-                Tokens t = new Tokens();
-                t.Error(ex.Message);
-                t.Done(DoneInProc, DoneError, 0);
-                return t;
+                return Tokens.Failure(DoneInProc, ex.Message);
             }
             return Execute(sql, parameters, DoneInProc);
         }
@@ -254,9 +249,7 @@ namespace SqlServerStandIn
             }
             catch (Exception ex)
             {
-                t = new Tokens();
-                t.Error(ex.Message);
-                t.Done(argDone, DoneError, 0);
+                t = Tokens.Failure(argDone, ex.Message);
             }
             return t;
         }
@@ -524,6 +517,15 @@ namespace SqlServerStandIn
                 Byte((byte)argOld.Length);
                 Bytes(argOld);
             });
+        }
+
+        /// <summary>A reply of one ERROR and a DONE that marks the error.</summary>
+        public static Tokens Failure(byte argDone, string argMessage)
+        {
+            Tokens t = new Tokens();
+            t.Error(argMessage);
+            t.Done(argDone, Session.DoneError, 0);
+            return t;
         }
 
         public void Error(string argMessage)
