@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -205,7 +206,7 @@ namespace ZENLEDOR.Web.Help
             if (argDropDownList != null)
             {
                 if (argDataSet == null) return;
-                if ((!argOverrideText) && (argDropDownList.SelectedIndex != -1)) return;
+                if ((!argOverrideText) && (argDropDownList.Items.Cast<ListItem>().Any(item => item.Selected))) return;
                 string sText = string.Empty;
                 if (argUseTableName)
                     sText = GetDataValue(argDropDownList.TableName, argDropDownList.DataFieldName, argDataSet);

@@ -124,10 +124,10 @@ namespace ZENLEDOR.Web.Help
 				switch(argDBDropDownList.DDListType)
 				{
 					case DropDownListTypes.Text:
-						ddListValue = argDBDropDownList.SelectedItem.Text;
+						ddListValue = argDBDropDownList.SelectedItem?.Text;
 						break;
 					case DropDownListTypes.Value:
-						ddListValue = argDBDropDownList.SelectedItem.Value;
+						ddListValue = argDBDropDownList.SelectedItem?.Value;
 						break;
 				}
 

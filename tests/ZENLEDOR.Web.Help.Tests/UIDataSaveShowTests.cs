@@ -76,6 +76,10 @@ namespace ZENLEDOR.Web.Help.Tests
             Assert.Equal("1", kind.SelectedValue);
             Assert.False(active.Checked);
 
+            kind.ClearSelection();
+            UIDataShow.LoadControlValueFromDataSet(panel, Data(), true, false);
+            Assert.Equal("2", kind.SelectedValue);
+
             UIDataShow.LoadControlValueFromDataSet(panel, Data(), false, true);
             Assert.Equal("Ann", name.Text);
             Assert.Equal("2", kind.SelectedValue);

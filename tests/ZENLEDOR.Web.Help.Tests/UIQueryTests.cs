@@ -28,6 +28,7 @@ namespace ZENLEDOR.Web.Help.Tests
             size.QueryCondition = DataAndFieldRelation.GreaterThanOrEqual;
             inner.Controls.Add(size);
             inner.Controls.Add(DropDown("shape", DropDownListTypes.Value, ""));
+            inner.Controls.Add(new DBDropDownList { DataFieldName = "empty" });
             inner.Controls.Add(new DBCheckBox { DataFieldName = "active", Checked = true });
             panel.Controls.Add(inner);
 
