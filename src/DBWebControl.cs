@@ -706,7 +706,7 @@ namespace ZENLEDOR.Web.Help
 
         private int m_DataFieldSize;
 
-        private DataFieldTypes m_DataFieldType;
+        private DataFieldTypes m_DataFieldType = DataFieldTypes.BooleanType;
 
         #endregion
 

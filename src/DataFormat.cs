@@ -44,7 +44,7 @@ namespace ZENLEDOR.Web.Help
                     }
                 }
                 //检查重复单个密码
-                char first = snewPwd[0];
+                char first = snewPwd.Length > 0 ? snewPwd[0] : ' ';
                 String firstPassword = String.Empty.PadRight(snewPwd.Length, first);
                 if (snewPwd.ToUpper() == firstPassword.ToUpper())
                 {
@@ -101,7 +101,7 @@ namespace ZENLEDOR.Web.Help
         /// <param name="page">当前页面的 Page 对象。</param>
         public static void GotoSafePage( System.Web.UI.Page page )
         {
-            page.Response.Redirect("~/public/BLSafePage.aspx?url=" + page.Request.RawUrl);
+            page.Response.Redirect("~/public/BLSafePage.aspx?url=" + page.Server.UrlEncode(page.Request.RawUrl));
         }
 
 		#region 格式化数据值

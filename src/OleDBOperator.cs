@@ -251,9 +251,14 @@ namespace ZENLEDOR.Web.Help
 			else
 			{
 				this.Open();
-				int iReturn = cmd.ExecuteNonQuery();
-				Close();
-				return iReturn;
+				try
+				{
+					return cmd.ExecuteNonQuery();
+				}
+				finally
+				{
+					Close();
+				}
 			}
 
 		}

@@ -246,7 +246,6 @@ namespace ZENLEDOR.Web.Help
                 {
                     Open();
 
-                    // If this throws, the Close below is skipped and the connection stays open.
                     int iTemp = myCmd.ExecuteNonQuery();
 
                     Close();
@@ -258,6 +257,8 @@ namespace ZENLEDOR.Web.Help
             catch (Exception ex)
             {
                 AddToDBLog(argSql, ex.StackTrace.ToString(), "SQL错误", "");
+
+                if (!m_bTrans) Close();
 
                 throw new Exception("操作数据库失败。");
             }

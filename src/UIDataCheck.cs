@@ -129,13 +129,13 @@ namespace ZENLEDOR.Web.Help
                 case DropDownListTypes.Text:
                     //若不允许为空且选定项的文本长度为0
                     if (argDBDropDownList.CanBeNull)
-                        if (argDBDropDownList.SelectedItem.Text.Trim().Length <= 0)
+                        if (argDBDropDownList.SelectedItem == null || argDBDropDownList.SelectedItem.Text.Trim().Length <= 0)
                             sReturnValue = "“" + argDBDropDownList.ChineseFieldName + "”不能为空！";
                     break;
                 case DropDownListTypes.Value:
                     //若不允许为空且选定项的数值长度为0
                     if (argDBDropDownList.CanBeNull)
-                        if (argDBDropDownList.SelectedItem.Value.Trim().Length <= 0)
+                        if (argDBDropDownList.SelectedItem == null || argDBDropDownList.SelectedItem.Value.Trim().Length <= 0)
                             sReturnValue = "“" + argDBDropDownList.ChineseFieldName + "”不能为空！";
                     break;
             }

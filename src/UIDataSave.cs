@@ -54,10 +54,10 @@ namespace ZENLEDOR.Web.Help
                 switch (argDropDownList.DDListType)
                 {
                     case DropDownListTypes.Text:
-                        sText = argDropDownList.SelectedItem.Text;
+                        sText = argDropDownList.SelectedItem?.Text;
                         break;
                     case DropDownListTypes.Value:
-                        sText = argDropDownList.SelectedItem.Value;
+                        sText = argDropDownList.SelectedItem?.Value;
                         break;
                 }
                 if (argUseTableName)

@@ -54,7 +54,7 @@ namespace ZENLEDOR.Web.Help.Tests
         }
 
         [Theory]
-        [InlineData("id=1'", "/public/BLSafePage.aspx?url=/Default.aspx?id=1'")]
+        [InlineData("id=1'", "/public/BLSafePage.aspx?url=%2fDefault.aspx%3fid%3d1%27")]
         [InlineData("id=1", null)]
         public void UnsafeRequestGoesToSafePage(string argQuery, string argLocation)
         {
