@@ -118,13 +118,13 @@ namespace ZENLEDOR.Web.Help
         /// 按照连接字符串的格式判断当前连接字符串是 SQL 还是 OLE 类型
         /// </summary>
         /// <param name="argStrConn">连接字符串</param>
-        /// <returns>连接字符串的类型 SQL 或 OLEm_db</returns>
+        /// <returns>连接字符串的类型 SQL 或 OLEDB</returns>
         internal static string GetConntionType(string argStrConn)
         {
             if (argStrConn.ToString().Trim().ToLower().IndexOf("provider=") < 0)
                 return "SQL";
             else
-                return "OLEm_db";
+                return "OLEDB";
         }
         #endregion
         #region 从数据集的指定数据表中按照指定的字段读取值
